@@ -18,7 +18,7 @@ namespace Agilent.Api {
         }
 
         public static void CheckDirectory(string path) {
-            if (path == null || Directory.Exists(path)) {
+            if (path == null || path.Length == 0 || Directory.Exists(path)) {
                 return;
             }
 
