@@ -1,5 +1,4 @@
 using System;
-using Agilent.Api;
 
 namespace Agilent.Api.Example {
     /// <summary>
@@ -60,7 +59,7 @@ namespace Agilent.Api.Example {
             }
             Console.WriteLine("name: {0}", resource.Name);
             Console.WriteLine("LastUsed: {0}", PropertiesManager.GetValue(resource.Address, "LastUsed"));
-            Console.WriteLine("InstallDir: {0}", Utilities.InstallDir == null ? "(not installed)" : Utilities.InstallDir);
+            Console.WriteLine("InstallDir: {0}", Utilities.InstallDir ?? "(not installed)");
             return 0;
         }
     }
