@@ -52,8 +52,8 @@ namespace Agilent.Api {
                     acquired.Add(resource);
                 }
                 else {
-                    foreach (Resource ware in acquired) {
-                        ware.Release();
+                    foreach (Resource acquiredResource in acquired) {
+                        acquiredResource.Release();
                     }
 
                     return false;
@@ -103,8 +103,8 @@ namespace Agilent.Api {
         /// <see cref = "Agilent.Api.Resource.Acquire" />
         /// <see cref = "Agilent.Api.ResourceList" />
         public static void Release(ResourceList resources) {
-            foreach (Resource ware in resources) {
-                ware.Release();
+            foreach (Resource resource in resources) {
+                resource.Release();
             }
         }
 
