@@ -12,8 +12,8 @@ namespace Agilent.Api {
         private static Catalog _NameToAddressCatalog;
 
         static NameManager() {
-            string appData = Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles);
-            string path = Path.Combine(appData, @"Agilent\Api\RuntimeServices");
+            string commonProgramFiles = Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles);
+            string path = Path.Combine(commonProgramFiles, @"Agilent\Api\RuntimeServices");
             Catalog.CheckDirectory(path);
             _AddressToNameCatalog = new Catalog(new Guid("EE30E249-60DE-47f2-A9A2-B6B12530463E"), Path.Combine(path, "AddressToNameCatalog.bin"));
             _NameToAddressCatalog = new Catalog(new Guid("4141D4B0-F73C-496a-BBAC-8FC52BC82295"), Path.Combine(path, "NameToAddressCatalog.bin"));
