@@ -6,8 +6,8 @@ namespace Agilent.Api {
         private static Catalog _Catalog;
 
         static PropertiesManager() {
-            string appData = Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles);
-            string path = System.IO.Path.Combine(appData, @"Agilent\Api\RuntimeServices");
+            string commonProgramFiles = Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles);
+            string path = System.IO.Path.Combine(commonProgramFiles, @"Agilent\Api\RuntimeServices");
             Catalog.CheckDirectory(path);
             _Catalog = new Catalog(new Guid("A61EC1EF-1FD6-4de6-AA23-64F3E1418021"), System.IO.Path.Combine(path, "AddressToPropertiesCatalog.bin"));
         }
@@ -38,15 +38,15 @@ namespace Agilent.Api {
             _Catalog.Lock();
             try {
                 Hashtable catalog = _Catalog.Load();
-                Hashtable dictionaryBin = null;
+                Hashtable properties = null;
                 if (catalog[address] is Hashtable) {
-                    dictionaryBin = (Hashtable)catalog[address];
+                    properties = (Hashtable)catalog[address];
                 }
                 else {
-                    dictionaryBin = new Hashtable();
-                    catalog[address] = dictionaryBin;
+                    properties = new Hashtable();
+                    catalog[address] = properties;
                 }
-                dictionaryBin[key] = value;
+                properties[key] = value;
                 _Catalog.Save(catalog);
             }
             finally {
@@ -77,8 +77,8 @@ namespace Agilent.Api {
             object value = null;
             Hashtable catalog = _Catalog.Load();
             if (catalog[address] is Hashtable) {
-                Hashtable dictionaryBin = (Hashtable)catalog[address];
-                value = dictionaryBin[key];
+                Hashtable properties = (Hashtable)catalog[address];
+                value = properties[key];
             }
             return value;
         }
@@ -131,8 +131,8 @@ namespace Agilent.Api {
             try {
                 Hashtable catalog = _Catalog.Load();
                 if (catalog[address] is Hashtable) {
-                    Hashtable dictionaryBin = (Hashtable)catalog[address];
-                    dictionaryBin.Remove(key);
+                    Hashtable properties = (Hashtable)catalog[address];
+                    properties.Remove(key);
                 }
                 _Catalog.Save(catalog);
             }
